@@ -11,6 +11,13 @@ namespace CustomControls.OS
         public uint top;
         public uint right;
         public uint bottom;
+        public RECT(System.Drawing.Rectangle rect)
+        {
+            this.left = (uint)rect.Left;
+            this.top = (uint)rect.Top;
+            this.right = (uint)rect.Right;
+            this.bottom = (uint)rect.Bottom;
+        }
         public POINT Location
         {
             get

@@ -1,4 +1,3 @@
-using QuataTra.Network;
 namespace WELVATOR.ServiceClasses
 {
     public class UGStatusInfo

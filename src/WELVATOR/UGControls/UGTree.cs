@@ -3,6 +3,7 @@ namespace WELVATOR.UGControls
     using AsyncClient.DataTypes;
     using AsyncClient.DataTypes.Enums;
     using AsyncClient.DataTypes.Full;
+    using CustomControls.OS;
     using MyVisualStyleApp;
     using System;
     using System.Collections.Generic;

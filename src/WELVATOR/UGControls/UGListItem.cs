@@ -1,0 +1,33 @@
+using System.Windows.Forms;
+using AsyncClient.DataTypes.Full;
+
+namespace WELVATOR.UGControls
+{
+    public class UGListItem : ListViewItem
+    {
+        public ItemInfo item_info;
+        // set while the list itself sets the check of a new item
+        public bool m_internal_checked;
+
+        public UGListItem()
+        {
+        }
+
+        public UGListItem(ItemInfo info)
+        {
+            item_info = info;
+        }
+
+        /// <summary>
+        /// Checks the row and its item alike.
+        /// </summary>
+        public void SetChecked(bool isChecked)
+        {
+            Checked = isChecked;
+            if (item_info != null)
+            {
+                item_info.Checked = isChecked;
+            }
+        }
+    }
+}
