@@ -161,6 +161,7 @@ namespace WELVATOR
         /// </summary>
         public void SetStatus(StatusMessagePriority priority, string text, int value, int range)
         {
+            UGStatusInfo shown;
             lock (mStatus)
             {
                 UGStatusInfo info = mStatus[(int)priority];
@@ -179,8 +180,10 @@ namespace WELVATOR
                 }
                 mStatus[(int)priority] = info;
                 int top = Array.FindLastIndex(mStatus, s => s != null);
-                mMainForm.ShowStatus(top < 0 ? new UGStatusInfo { Text = "" } : mStatus[top]);
+                shown = top < 0 ? new UGStatusInfo { Text = "" } : mStatus[top];
             }
+            // outside the lock: the window's thread may wait for it
+            mMainForm.ShowStatus(shown);
         }
 
         public void Log(LogType type, string message)

@@ -330,9 +330,13 @@ namespace WELVATOR.UGControls
             // Customize the drawing
             e.DrawDefault = false;
             var item = (UGListItem) e.Item;
-            // to refresh state icon
+            // to refresh state icon; Mono draws it from the item, and a check changed here would
+            // repaint the item for ever
+            if (Type.GetType("Mono.Runtime") == null)
+            {
             item.SetChecked(!item.item_info.Checked);
             item.SetChecked(!item.item_info.Checked);
+            }
         }
 
         private void UGList_RetrieveVirtualItem(object sender,
@@ -444,7 +448,10 @@ namespace WELVATOR.UGControls
         {
             lock (NodesItems)
             {
+                // Mono refuses Clear() on a list in virtual mode
+                VirtualMode = false;
                 Clear();
+                VirtualMode = true;
 
                 BeginUpdate();
 
