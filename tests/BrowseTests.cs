@@ -47,16 +47,15 @@ namespace orui_classic.Tests
             return null;
         }
 
-        public static void SelectFolder(MainFrame frame, UGTreeNode node)
+        internal static void SelectFolder(MainFrame frame, UGTreeNode node)
         {
             frame.GetTreeView().GetTree().SelectedNode = node;
             UGTestHelper.WaitFor(() => frame.GetList().ListItems.Count == (int)node.TotalItemsCount);
             UGTestHelper.Pump();
         }
 
-        public static void Raise(Control control, string method, object args)
+        internal static void Raise(Control control, string method, object args)
         {
-            typeof(Control).Assembly.GetType(typeof(ListView).FullName);
             MethodInfo m = control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { args.GetType() }, null);
             m.Invoke(control, new[] { args });
         }
@@ -90,7 +89,7 @@ namespace orui_classic.Tests
         }
 
         [Fact]
-        public void SelectFolderListsItsMessages()
+        public void SelectFolderListsItsMessagesAndClearsTheStatus()
         {
             using (MainFrame frame = OpenMailbox(Mailbox))
             {
@@ -100,8 +99,115 @@ namespace orui_classic.Tests
                 Assert.Equal(new[] { "From", "Subject", "Received", "Size" }, list.Columns.Cast<ColumnHeader>().Select(c => c.Text));
                 Assert.Equal(new[] { "Dave <dave@y.org>", "Erin <erin@x.org>" }, list.ListItems.Select(i => i.Text));
                 Assert.True(list.Visible);
-                Assert.Contains("Personal", frame.Controls.Find("tPreview", true).Length == 0 ? PreviewText(frame) : "");
+                Assert.Equal("", StatusText(frame));
             }
+        }
+
+        [Fact]
+        public void EmptyFolderShowsTheNoItemsPanel()
+        {
+            using (MainFrame frame = OpenMailbox(Mailbox))
+            {
+                UGTreeNode work = Node(frame, frame.GetTreeView().GetTree().GetRootNode().Text + "/Work (0)");
+                frame.GetTreeView().GetTree().SelectedNode = work;
+                UGTestHelper.WaitFor(() => PreviewText(frame).Contains("Messages: 0"));
+                UGTestHelper.Pump();
+                Assert.False(frame.GetList().Visible);
+                Assert.True(AllControls(frame).Single(c => c.Name == "lNoItemsForPreview").Visible);
+            }
+        }
+
+        [Fact]
+        public void SelectMessageOrFolderShowsItsPreview()
+        {
+            using (MainFrame frame = OpenMailbox(Mailbox))
+            {
+                OpenProjects(frame);
+                Assert.Contains("Work/Projects\r\nFolders: 0\r\nMessages: 2", PreviewText(frame).Replace(Path.DirectorySeparatorChar, '/'));
+                UGList list = frame.GetList();
+                list.Focus();
+                list.FocusedItem = list.Items[1];
+                list.Items[1].Selected = true;
+                UGTestHelper.WaitFor(() => PreviewText(frame).StartsWith("From: Carol"));
+                Assert.Contains("Subject: Figures", PreviewText(frame));
+                Assert.Contains("The budget figures.", PreviewText(frame));
+            }
+        }
+
+        [Fact]
+        public void FileWithoutMessagesShowsTheNdrNode()
+        {
+            using (MainFrame frame = UGTestHelper.StartFrame())
+            {
+                frame.GetTreeView().GetPublisher().OpenFile(UGTestHelper.WriteFile("no mailbox here\n"));
+                UGTree tree = frame.GetTreeView().GetTree();
+                UGTestHelper.WaitFor(() => tree.GetRootNode() != null && tree.GetRootNode().Nodes.Count == 1 && tree.GetRootNode().Nodes[0].Text == UGStrings.NdrText);
+                UGTestHelper.Pump();
+                Assert.False(tree.EnableCheckBoxes);
+                frame.GetTreeView().GetPublisher().OpenFile(UGTestHelper.WriteFile(Mailbox));
+                UGTestHelper.WaitFor(() => tree.EnableCheckBoxes);
+            }
+        }
+
+        [Fact]
+        public void CancelMarksThePendingPlaceholders()
+        {
+            using (MainFrame frame = OpenMailbox(Mailbox))
+            {
+                UGTreeNode work = Node(frame, frame.GetTreeView().GetTree().GetRootNode().Text + "/Work (0)");
+                frame.GetTreeView().GetPublisher().CancelOpen();
+                UGTestHelper.WaitFor(() => work.Nodes[0].Text == UGStrings.NodeCanceledText);
+            }
+        }
+
+        [Fact]
+        public void CloseAndOpenAnotherClearTheWindow()
+        {
+            using (MainFrame frame = OpenMailbox(Mailbox))
+            {
+                OpenProjects(frame);
+                UGController controller = frame.GetTreeView().GetPublisher();
+                controller.CloseFile();
+                UGTestHelper.Pump();
+                Assert.Empty(frame.GetTreeView().GetTree().Nodes);
+                Assert.Empty(frame.GetList().ListItems);
+                Assert.Equal("", PreviewText(frame));
+                Assert.Single(frame.GetTabPage(0).Parent.Controls);
+                controller.OpenFile(UGTestHelper.WriteFile(Mailbox.Replace("Personal", "Home")));
+                UGTestHelper.WaitFor(() => frame.GetTreeView().GetTree().EnableCheckBoxes);
+                UGTestHelper.Pump();
+                Assert.Equal(new[] { "Work (0)", "Home (2)" }, frame.GetTreeView().GetTree().GetRootNode().Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(2, frame.GetTabPage(0).Parent.Controls.Count);
+            }
+        }
+
+        [Fact]
+        public void ColumnClickSortsBothWays()
+        {
+            using (MainFrame frame = OpenMailbox(Mailbox))
+            {
+                UGTreeNode projects = OpenProjects(frame);
+                UGList list = frame.GetList();
+                Raise(list, "OnColumnClick", new ColumnClickEventArgs(1));
+                Assert.Equal(new[] { "Kickoff budget", "Figures" }, list.ListItems.Select(i => i.SubItems[1].Text));
+                Raise(list, "OnColumnClick", new ColumnClickEventArgs(1));
+                Assert.Equal(new[] { "Figures", "Kickoff budget" }, list.ListItems.Select(i => i.SubItems[1].Text));
+            }
+        }
+
+        public static UGTreeNode OpenProjects(MainFrame frame)
+        {
+            UGTreeNode work = Node(frame, frame.GetTreeView().GetTree().GetRootNode().Text + "/Work (0)");
+            work.Expand();
+            UGTestHelper.WaitFor(() => work.Nodes.Count == 1 && ((UGTreeNode)work.Nodes[0]).ItemsCountGot);
+            UGTestHelper.Pump(150);
+            SelectFolder(frame, (UGTreeNode)work.Nodes[0]);
+            return (UGTreeNode)work.Nodes[0];
+        }
+
+        public static string StatusText(MainFrame frame)
+        {
+            return AllControls(frame).OfType<StatusStrip>().Single().Items[0].Text;
         }
 
         public static string PreviewText(MainFrame frame)

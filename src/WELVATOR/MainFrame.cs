@@ -77,6 +77,10 @@ namespace WELVATOR
                 icons.Images.Add(new Bitmap(16, 16));
             }
             mController = new UGController(this, client, icons, treeControl, listControl, searchControl);
+            // once the window exists: Mono does not show a list hidden before its window is made
+            Load += (s, e) => mController.Notify(UGCommand.NoItemsForPreview, null);
+            // after the list's own sort: Mono repaints the sorted rows only when told
+            GetList().ColumnClick += (s, e) => GetList().Invalidate();
         }
 
         private void OnOpen(object sender, EventArgs e)

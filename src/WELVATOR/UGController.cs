@@ -67,7 +67,6 @@ namespace WELVATOR
             mContainers.AddRange(containers);
             Notify(UGCommand.SetPublisher, this);
             Notify(UGCommand.SetImageList, icons);
-            Notify(UGCommand.NoItemsForPreview, null);
         }
 
         public void Notify(UGCommand command, object obj)
