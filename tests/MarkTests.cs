@@ -17,11 +17,11 @@ namespace orui_classic.Tests
             UGTestHelper.Pump();
         }
 
+        // A click on a row's check box, as Mono's list takes it: it toggles the row itself
         private static void ClickCheck(MainFrame frame, int row)
         {
-            UGList list = frame.GetList();
-            var bounds = list.Items[row].Bounds;
-            BrowseTests.Raise(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, bounds.Left + 5, bounds.Top + 5, 0));
+            UGListItem item = frame.GetList().ListItems[row];
+            item.Checked = !item.Checked;
             UGTestHelper.Pump();
         }
 

@@ -81,6 +81,17 @@ namespace WELVATOR
             Load += (s, e) => mController.Notify(UGCommand.NoItemsForPreview, null);
             // after the list's own sort: Mono repaints the sorted rows only when told
             GetList().ColumnClick += (s, e) => GetList().Invalidate();
+            // A click on a row's check box: Mono's list checks the row by itself and raises no
+            // MouseClick, so the list's click handler is not reached; its work is done here.
+            GetList().ItemCheck += (s, e) =>
+            {
+                if (UGListItem.m_setting_check)
+                    return;
+                e.NewValue = e.CurrentValue;
+                UGListItem item = GetList().ListItems[e.Index];
+                item.SetChecked(!item.Checked);
+                GetList().FireItemCheckedEvent(item.item_info);
+            };
         }
 
         private void OnOpen(object sender, EventArgs e)

@@ -8,6 +8,8 @@ namespace WELVATOR.UGControls
         public ItemInfo item_info;
         // set while the list itself sets the check of a new item
         public bool m_internal_checked;
+        // true while SetChecked changes a check; the window lets the list change it no other way
+        public static bool m_setting_check;
 
         public UGListItem()
         {
@@ -23,7 +25,9 @@ namespace WELVATOR.UGControls
         /// </summary>
         public void SetChecked(bool isChecked)
         {
+            m_setting_check = true;
             Checked = isChecked;
+            m_setting_check = false;
             if (item_info != null)
             {
                 item_info.Checked = isChecked;
