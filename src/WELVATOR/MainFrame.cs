@@ -37,7 +37,7 @@ namespace WELVATOR
         public MainFrame(EngineClient client)
         {
             Text = Application.ProductName;
-            ClientSize = new Size(1100, 700);
+            ClientSize = new Size(1260, 740);
 
             var menu = new MenuStrip();
             var file = new ToolStripMenuItem("&File");
@@ -68,7 +68,7 @@ namespace WELVATOR
             Controls.Add(menu);
             Controls.Add(status);
             MainMenuStrip = menu;
-            mainSplit.SplitterDistance = 520;
+            mainSplit.SplitterDistance = 760;
             rightSplit.SplitterDistance = 380;
 
             var icons = new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(16, 16) };

@@ -59,6 +59,11 @@ namespace WELVATOR
                 Notify(UGCommand.GotSearchItem, item);
                 return QueryState.qsOk;
             };
+            mClient.ChangedIndex += (left, total, indexed, text) =>
+            {
+                Notify(UGCommand.SetIndexedMessage, indexed < total ? text : null);
+                return QueryState.qsOk;
+            };
             mClient.SearchEnded += () =>
             {
                 Notify(UGCommand.SearchFinished, null);
