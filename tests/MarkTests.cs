@@ -18,9 +18,9 @@ namespace orui_classic.Tests
         }
 
         // A click on a row's check box, as Mono's list takes it: it toggles the row itself
-        private static void ClickCheck(MainFrame frame, int row)
+        internal static void ClickCheck(MainFrame frame, int row)
         {
-            UGListItem item = frame.GetList().ListItems[row];
+            ListViewItem item = frame.GetList().Items[row];
             item.Checked = !item.Checked;
             UGTestHelper.Pump();
         }

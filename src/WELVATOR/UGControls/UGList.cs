@@ -792,7 +792,8 @@ namespace WELVATOR.UGControls
                 ItemInfo[] itemsInfo = new ItemInfo[gettedItems.Count];
                 gettedItems.Values.CopyTo(itemsInfo, 0);
 
-                UGListItem[] ugListItems = CreateItemsArray(itemsInfo);
+                // the rows shown are the ones that the hash table finds by key
+                UGListItem[] ugListItems = new List<UGListItem>(ListItemsHashTable.Values).ToArray();
 
                 if (_controller != null)
                 {
