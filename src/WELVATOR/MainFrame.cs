@@ -77,8 +77,10 @@ namespace WELVATOR
                 icons.Images.Add(new Bitmap(16, 16));
             }
             mController = new UGController(this, client, icons, treeControl, listControl, searchControl);
-            // once the window exists: Mono does not show a list hidden before its window is made
-            Load += (s, e) => mController.Notify(UGCommand.NoItemsForPreview, null);
+            // once the window exists: Mono does not show a list hidden before its window is made;
+            // silent mode keeps the list hidden
+            if (!UGStartup.IsSilentMode)
+                Load += (s, e) => mController.Notify(UGCommand.NoItemsForPreview, null);
             // after the list's own sort: Mono repaints the sorted rows only when told
             GetList().ColumnClick += (s, e) => GetList().Invalidate();
             // A click on a row's check box: Mono's list checks the row by itself and raises no
@@ -131,7 +133,9 @@ namespace WELVATOR
                         break;
                     case UGCommand.FillCheckedElementsCount:
                         var cnt = (CheckedElementsCnt)obj;
-                        lMarked.Text = string.Format(UGStrings.MarkedMask, cnt.checked_nodes, cnt.checked_itemes);
+                        // silent mode counts the recovered files (items) of all (nodes)
+                        lMarked.Text = UGStartup.IsSilentMode ? string.Format(UGStrings.SilentRecoveredMask, cnt.checked_itemes, cnt.checked_nodes)
+                            : string.Format(UGStrings.MarkedMask, cnt.checked_nodes, cnt.checked_itemes);
                         break;
                     case UGCommand.DspchNotifyGot:
                         if (((Notify)obj).Code == NotifyCode.Hide && !tabControl.TabPages.Contains(tpSearch))

@@ -25,6 +25,8 @@ namespace WELVATOR
         // the shown status of each priority; the highest one set is shown
         private readonly UGStatusInfo[] mStatus = new UGStatusInfo[5];
         private string mRecoverDir;
+        private List<string> mSilentFiles = new List<string>();
+        private int mSilentFileIndex;
 
         public readonly ProductInfo Inst = new ProductInfo();
         public bool is_silent_mode;
@@ -53,7 +55,6 @@ namespace WELVATOR
             mClient = client;
             mClient.NotifyGot += OnNotifyGot;
             mClient.DataGot += OnDataGot;
-            mClient.RecoverFinished += OnRecoverFinished;
             mClient.SearchItemGot += item =>
             {
                 Notify(UGCommand.GotSearchItem, item);
@@ -72,6 +73,8 @@ namespace WELVATOR
             mContainers.AddRange(containers);
             Notify(UGCommand.SetPublisher, this);
             Notify(UGCommand.SetImageList, icons);
+            // after the containers: the tree marks the recovered file before the next one opens
+            mClient.RecoverFinished += OnRecoverFinished;
         }
 
         public void Notify(UGCommand command, object obj)
@@ -126,14 +129,64 @@ namespace WELVATOR
             mClient.Recover(ids, dir);
         }
 
+        /// <summary>
+        /// Silent mode: lists the files as tree rows, then opens and recovers them whole into dir
+        /// one after another; is_silent_recovering turns false after the last.
+        /// </summary>
+        public void RecoverSilent(IEnumerable<string> files, string dir)
+        {
+            mSilentFiles = new List<string>(files);
+            mRecoverDir = dir;
+            is_silent_mode = true;
+            is_silent_recovering = true;
+            Notify(UGCommand.SetSilentStatus, true);
+            mSilentFileIndex = 0;
+            OpenNextSilentFile();
+        }
+
+        /// <summary>
+        /// Opens the next file once the window has done what it was given so far: the tree marks
+        /// the row of the last file before the next file's root moves it on.
+        /// </summary>
+        private void OpenNextSilentFile()
+        {
+            if (mMainForm.InvokeRequired)
+            {
+                mMainForm.BeginInvoke(new MethodInvoker(OpenNextSilentFile));
+            }
+            else if (mSilentFileIndex < mSilentFiles.Count)
+            {
+                string path = mSilentFiles[mSilentFileIndex++];
+                SetStatus(StatusMessagePriority.MP_PARSE, string.Format(UGStrings.OpeningText, path), -1, 0);
+                mClient.Open(path);
+            }
+        }
+
         private QueryState OnRecoverFinished()
         {
             SetStatus(StatusMessagePriority.MP_RECOVER, string.Format(UGStrings.RecoveredMask, mClient.RecoveredCount, mRecoverDir), -1, 0);
+            if (is_silent_mode)
+            {
+                OpenNextSilentFile();
+            }
             return QueryState.qsOk;
         }
 
         private void OnNotifyGot(Notify notify)
         {
+            if (is_silent_mode)
+            {
+                if (notify.Code == NotifyCode.Hide)
+                {
+                    RecoverChecked(mRecoverDir);
+                }
+                else if (notify.Code == NotifyCode.NDRRequestCompleted)
+                {
+                    SilentNdrGot?.Invoke();
+                    OpenNextSilentFile();
+                }
+                return;
+            }
             SetStatus(StatusMessagePriority.MP_PARSE, "", -1, -1);
             Notify(UGCommand.DspchNotifyGot, notify);
             if (notify.Code == NotifyCode.Hide)
@@ -252,7 +305,7 @@ namespace WELVATOR
 
         public List<string> GetSilentFiles()
         {
-            return new List<string>();
+            return mSilentFiles;
         }
 
         public string GetProductName()

@@ -24,6 +24,7 @@ namespace WELVATOR
         public const string OpeningText = "Opening {0}...";
         public const string MarkedMask = "Marked: {0} folders, {1} items";
         public const string RecoveredMask = "{0} messages written to {1}";
+        public const string SilentRecoveredMask = "Recovered {0} of {1} files";
         public const string NothingMarkedText = "Nothing is marked; nothing was written";
     }
 }
