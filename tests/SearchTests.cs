@@ -231,6 +231,9 @@ namespace orui_classic.Tests
                 Find<Button>(search, "bSearchIn").PerformClick();
                 Assert.Equal(personal.FullPath + "; ", Find<Control>(search, "tSearchIn").Text);
                 Assert.Same(frame.GetTabPage(0), frame.GetTreeView().Parent);
+                // the dialog's checks choose folders; the marks stay as they were
+                Assert.Equal(0, personal.StateImageIndex);
+                Assert.Equal("", BrowseTests.AllControls(frame).OfType<StatusStrip>().Single().Items[2].Text);
                 Search(frame, "tFrom", "@");
                 Assert.Equal(new[] { "Dinner", "Photos" }, Hits(frame).OrderBy(s => s));
                 AnswerDialog(d => d.CancelButton.PerformClick());

@@ -53,6 +53,7 @@ namespace WELVATOR.UserControls
         private bool _showAll;
         private bool _indexing;
         private bool _acceptChecks = true;
+        private bool _doubleClick;
 
         public bool IsRunning { get; private set; }
         public SortType Sorting { get; private set; }
@@ -67,6 +68,9 @@ namespace WELVATOR.UserControls
             lvResults.Columns.Add("Folder", 160);
             lvResults.ItemChecked += lvResults_ItemChecked;
             lvResults.DoubleClick += lvResults_DoubleClick;
+            // a double-click opens a hit; the check that the list turns with it is turned back
+            lvResults.MouseDown += (s, e) => _doubleClick = e.Clicks > 1;
+            lvResults.MouseUp += (s, e) => _doubleClick = false;
             Controls.Add(lvResults);
             Controls.Add(lEmpty);
         }
@@ -322,6 +326,13 @@ namespace WELVATOR.UserControls
         {
             if (!_acceptChecks)
                 return;
+            if (_doubleClick)
+            {
+                _acceptChecks = false;
+                e.Item.Checked = !e.Item.Checked;
+                _acceptChecks = true;
+                return;
+            }
             var item = (ItemInfo)e.Item.Tag;
             item.Checked = e.Item.Checked;
             mPublisher.Notify(UGCommand.SearchItemChecked, item);
