@@ -205,12 +205,18 @@ namespace orui_classic.Tests
                 Search(frame, "tSubject", "photos");
                 ListView results = BrowseTests.AllControls(frame.GetSearchControl().GetHtmlCtrl()).OfType<ListView>().Single();
                 results.Items[0].Selected = true;
+                // a double-click as Mono's list takes it: it turns the check too
+                BrowseTests.Raise(results, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, 100, 5, 0));
+                results.Items[0].Checked = true;
                 BrowseTests.Raise(results, "OnDoubleClick", EventArgs.Empty);
+                BrowseTests.Raise(results, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 2, 100, 5, 0));
                 UGTestHelper.Pump();
+                Assert.False(results.Items[0].Checked);
                 UGTree tree = frame.GetTreeView().GetTree();
                 Assert.Equal("Personal (2)", tree.SelectedNode.Text);
                 UGList list = frame.GetList();
                 Assert.Equal("Photos", list.ListItems[list.SelectedIndices[0]].SubItems[1].Text);
+                Assert.All(list.ListItems, i => Assert.False(i.Checked));
             }
         }
 
