@@ -25,6 +25,13 @@ namespace WELVATOR.UserControls
             MethodInvoker mi = delegate
             {
                 lMessage.Text = (string)obj;
+                if (obj != null && !Visible)
+                {
+                    Visible = true;
+                    // Mono does not show a control hidden before its window was made: a new
+                    // window shows it
+                    RecreateHandle();
+                }
                 Visible = obj != null;
                 BringToFront();
             };
