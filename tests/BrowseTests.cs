@@ -173,10 +173,12 @@ namespace orui_classic.Tests
                 Assert.Empty(frame.GetList().ListItems);
                 Assert.Equal("", PreviewText(frame));
                 Assert.Single(frame.GetTabPage(0).Parent.Controls);
-                controller.OpenFile(UGTestHelper.WriteFile(Mailbox.Replace("Personal", "Home")));
+                controller.OpenFile(UGTestHelper.WriteFile(Mailbox.Replace("Personal", "Home").Replace("Figures", "Numbers")));
                 UGTestHelper.WaitFor(() => frame.GetTreeView().GetTree().EnableCheckBoxes);
                 UGTestHelper.Pump();
                 Assert.Equal(new[] { "Work (0)", "Home (2)" }, frame.GetTreeView().GetTree().GetRootNode().Nodes.Cast<TreeNode>().Select(n => n.Text));
+                OpenProjects(frame);
+                Assert.Equal(new[] { "Kickoff budget", "Numbers" }, frame.GetList().ListItems.Select(i => i.SubItems[1].Text).OrderBy(t => t));
                 Assert.Equal(2, frame.GetTabPage(0).Parent.Controls.Count);
             }
         }

@@ -359,11 +359,11 @@ namespace AsyncClient
             return item;
         }
 
-        private ulong m_nextId;
+        // ids are not given twice in a session: the list keeps items by id across files
+        private ulong m_nextId = RootId;
 
         private void Parse(string path)
         {
-            m_nextId = RootId;
             var lines = File.ReadAllLines(path);
             int start = -1;
             for (int i = 0; i <= lines.Length; i++)
