@@ -789,9 +789,6 @@ namespace WELVATOR.UGControls
                         ResizeColumns(ugItem);
                 } 
 
-                ItemInfo[] itemsInfo = new ItemInfo[gettedItems.Count];
-                gettedItems.Values.CopyTo(itemsInfo, 0);
-
                 // the rows shown are the ones that the hash table finds by key
                 UGListItem[] ugListItems = new List<UGListItem>(ListItemsHashTable.Values).ToArray();
 
@@ -806,17 +803,6 @@ namespace WELVATOR.UGControls
 
                 Invalidate();
             }
-        }
-
-        private UGListItem[] CreateItemsArray(ItemInfo[] items)
-        {
-            var retVal = new UGListItem[items.Length];
-            for (int i = 0; i < items.Length; i++)
-            {
-                retVal[i] = CreateListItem(items[i]);
-            }
-
-            return retVal;
         }
 
         /// <summary>
