@@ -28,7 +28,7 @@ namespace WELVATOR.UGControls
         /// Passed by reference with TVM_HITTEST. The field order must match the native hit-test
         /// structure: point, flags, item handle.
         /// </summary>
-        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        [StructLayout(LayoutKind.Sequential)]
         public struct TV_HITTESTINFO
         {
             public Point pt;
@@ -99,11 +99,19 @@ namespace WELVATOR.UGControls
             // swallowing WM_ERASEBKGND, this keeps the tree from flickering.
             this.SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
             RootNode = null;
+        }
+
+        /// <summary>
+        /// Closes the theme that the first paint opened.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
             if (_Theme != IntPtr.Zero)
             {
                 NativeMethods.CloseThemeData(_Theme);
                 _Theme = IntPtr.Zero;
             }
+            base.Dispose(disposing);
         }
 
         public UGTreeNode GetRootNode()
@@ -225,6 +233,8 @@ namespace WELVATOR.UGControls
                 {
                     NodeInfo fakeNodeInfo = CreateFakeNodeInfo(targetNode.node_info.Description.obj_id);
                     UGTreeNode node = new UGTreeNode(UGStrings.ProcessingText, fakeNodeInfo);
+                    // IsFake keeps SetChildStates from checking this node.
+                    node.IsFake = true;
                     // process is true, so adding a placeholder does not set AllNodesGot.
                     ControlAdd(targetNode.Nodes, node, true);
                 }
@@ -599,6 +609,7 @@ namespace WELVATOR.UGControls
                     Graphics.ReleaseHdc(_Hdc);
 
                     StateImageList.Images.Add(Bitmap);
+                    Graphics.Dispose();
                     _ThemeOpened = true;
                     return;
                 }
