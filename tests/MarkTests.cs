@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using WELVATOR;
 using WELVATOR.UGControls;
+using WELVATOR.UserControls;
 using Xunit;
 
 namespace orui_classic.Tests
@@ -87,6 +88,16 @@ namespace orui_classic.Tests
                 string saved = File.ReadAllText(Directory.GetFiles(Path.Combine(box, "Personal")).Single());
                 Assert.StartsWith("From: Erin <erin@x.org>\r\n", saved);
                 Assert.Contains("Photos of the trip", saved);
+            }
+        }
+
+        [Fact]
+        public void ModifyTreeBoxWithNoFolderSelectedChangesNothing()
+        {
+            using (MainFrame frame = UGTestHelper.StartFrame())
+            {
+                ((UGListControl)frame.GetList().Parent).ModifyTreeBox(null);
+                Assert.Null(frame.GetTreeView().GetTree().SelectedNode);
             }
         }
 

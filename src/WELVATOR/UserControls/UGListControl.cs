@@ -612,6 +612,10 @@ namespace WELVATOR.UserControls
                         }
                     }
                 }
+                if (node == null)
+                {
+                    return;
+                }
                 UGTreeControl ctrl = mform.GetTreeView();
                 UGTree tree = ctrl.GetTree();
                 UGTreeNode child = null;
