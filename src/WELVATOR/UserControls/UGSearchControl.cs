@@ -54,7 +54,7 @@ namespace WELVATOR.UserControls {
 
 	    void cbSort_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
 	    {
-	        if (e.KeyCode != Keys.Up || e.KeyCode != Keys.Down)
+	        if (e.KeyCode != Keys.Up && e.KeyCode != Keys.Down)
 	            _needCancelSortKeyPress = true;
 	    }
 
