@@ -249,6 +249,19 @@ namespace orui_classic.Tests
         }
 
         [Fact]
+        public void SearchInBeforeAnyFileReturnsTheTreeToItsTab()
+        {
+            using (MainFrame frame = UGTestHelper.StartFrame())
+            {
+                UGSearchControl search = ShowSearch(frame);
+                AnswerDialog(d => d.CancelButton.PerformClick());
+                Find<Button>(search, "bSearchIn").PerformClick();
+                Assert.Same(frame.GetTabPage(0), frame.GetTreeView().Parent);
+                Assert.Equal(frame.GetTabPage(0).Width + 1, frame.GetTreeView().Width);
+            }
+        }
+
+        [Fact]
         public void IndexingShowsItsMessageAndAsksBeforeSearching()
         {
             var text = new StringBuilder();

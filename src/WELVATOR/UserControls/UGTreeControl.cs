@@ -7,6 +7,7 @@ using AsyncClient;
 using AsyncClient.DataTypes.Enums;
 using AsyncClient.DataTypes.Full;
 using WELVATOR.ServiceClasses;
+using WELVATOR.SystemOperations;
 using System.Collections.Generic;
 
 namespace WELVATOR.UserControls
@@ -259,6 +260,8 @@ namespace WELVATOR.UserControls
                 {
                     var del = new EmptyDel(() =>
                     {
+                        // before the first root arrived the first file is the current one
+                        m_cur_silent_file_index = Math.Max(m_cur_silent_file_index, 0);
                         while (m_cur_silent_file_index < NodeTree.Nodes.Count)
                         {
                             var node = NodeTree.Nodes[m_cur_silent_file_index++] as UGTreeNode;
@@ -386,9 +389,10 @@ namespace WELVATOR.UserControls
         {
             if (m_silent_mode)
             {
-                ++m_cur_silent_file_index;
                 var del = new EmptyDel(() =>
                 {
+                    // on the UI thread, in turn with the row marks that read it
+                    ++m_cur_silent_file_index;
                     if (m_cur_silent_file_index < NodeTree.Nodes.Count)
                     {
                         var node = NodeTree.Nodes[m_cur_silent_file_index] as UGTreeNode;
@@ -630,8 +634,10 @@ namespace WELVATOR.UserControls
                                                 }
                                             }
                                         }
-                                        catch (Exception)
-                                        { }
+                                        catch (Exception ex)
+                                        {
+                                            mPublisher.Log(LogType.error, String.Format("Exception was raised. Message: {0};\nStack: {1}", ex.Message, ex.StackTrace));
+                                        }
                                     }
                                     );
 
@@ -1003,13 +1009,17 @@ namespace WELVATOR.UserControls
             this.AcceptNotify = true;
 
             mPublisher.GetMainForm().GetTabPage(0).Controls.Add(this);
+            dlg.Dispose();
             NodeTree.RememberChecks = true;
             ResetNodesCheckState(GetRootItem());
             RestoreNodesChecks();
 
             NodeTree.AfterSelect += new TreeViewEventHandler(NodeTree_AfterSelect);
 
-            GetRootItem().Expand();
+            if (GetRootItem() != null)
+            {
+                GetRootItem().Expand();
+            }
 
             this.Dock = DockStyle.None;
             this.Left = -1;
