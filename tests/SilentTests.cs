@@ -1,7 +1,9 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using WELVATOR;
+using WELVATOR.UGControls;
 using Xunit;
 
 namespace orui_classic.Tests
@@ -69,6 +71,32 @@ namespace orui_classic.Tests
                     Assert.Equal(0, rows[1].StateImageIndex);
                     Assert.Equal(string.Format(UGStrings.SilentRecoveredMask, 1, 2), BrowseTests.AllControls(frame).OfType<System.Windows.Forms.StatusStrip>().Single().Items[2].Text);
                     Assert.False(frame.GetList().Parent.Visible);
+                }
+            }
+            finally
+            {
+                UGStartup.IsSilentMode = false;
+            }
+        }
+
+        [Fact]
+        public void CancelEndsTheBatchAndMarksTheFilesLeft()
+        {
+            string input = NewDir();
+            File.WriteAllText(Path.Combine(input, "a.mbox"), BrowseTests.Mailbox);
+            File.WriteAllText(Path.Combine(input, "b.mbox"), BrowseTests.Mailbox);
+            UGStartup.IsSilentMode = true;
+            try
+            {
+                using (MainFrame frame = UGTestHelper.StartFrame())
+                {
+                    UGController controller = frame.GetTreeView().GetPublisher();
+                    controller.RecoverSilent(Directory.GetFiles(input).OrderBy(f => f), NewDir());
+                    controller.CancelOpen();
+                    UGTestHelper.WaitFor(() => !controller.is_silent_recovering);
+                    UGTestHelper.Pump();
+                    UGTree tree = frame.GetTreeView().GetTree();
+                    Assert.All(tree.Nodes.Cast<TreeNode>(), n => Assert.Equal(tree.ImageList.Images.Count, n.ImageIndex));
                 }
             }
             finally

@@ -73,8 +73,10 @@ namespace WELVATOR
             mContainers.AddRange(containers);
             Notify(UGCommand.SetPublisher, this);
             Notify(UGCommand.SetImageList, icons);
-            // after the containers: the tree marks the recovered file before the next one opens
+            // after the containers: the tree marks the recovered or canceled files before the next
+            // one opens or the batch ends
             mClient.RecoverFinished += OnRecoverFinished;
+            mClient.CancelFinished += OnCancelFinished;
         }
 
         public void Notify(UGCommand command, object obj)
@@ -170,6 +172,21 @@ namespace WELVATOR
                 OpenNextSilentFile();
             }
             return QueryState.qsOk;
+        }
+
+        /// <summary>
+        /// Silent mode: Cancel ends the batch, once the tree has marked the files left as canceled.
+        /// </summary>
+        private void OnCancelFinished(bool stopParse, bool stopRecover)
+        {
+            if (is_silent_mode)
+            {
+                mMainForm.BeginInvoke(new MethodInvoker(() =>
+                {
+                    mSilentFileIndex = mSilentFiles.Count;
+                    is_silent_recovering = false;
+                }));
+            }
         }
 
         private void OnNotifyGot(Notify notify)
