@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using System.Security.Principal;
 using System.Windows.Forms;
 using WELVATOR;
 using WELVATOR.UGControls;

@@ -1,7 +1,6 @@
 namespace CustomControls.OS
 {
     using System.Drawing;
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Mirrors the Win32 POINT layout; the Point overload copies X and Y.

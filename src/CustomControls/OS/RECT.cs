@@ -1,6 +1,5 @@
 namespace CustomControls.OS
 {
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Edges are unsigned; Width is right minus left and Height is bottom minus top.

@@ -1,7 +1,6 @@
 namespace CustomControls.OS
 {
     using System;
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Mirrors the Win32 WINDOWPOS layout; ToString prints position, size and flags as SWP_Flags.

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
-using orui_classic.Installation;
 using WELVATOR.UserControls;
-using WELVATOR.UGControls;
 using AsyncClient.DataTypes.Enums;
 using AsyncClient.DataTypes.Full;
 using System.Collections.Generic;
@@ -11,7 +9,6 @@ using TAFactory.IconPack;
 using WELVATOR.ServiceClasses;
 using WELVATOR.SystemOperations;
 using System.Runtime.InteropServices;
-using AsyncClient;
 
 namespace WELVATOR.UGControls
 {

@@ -1,6 +1,5 @@
 namespace WELVATOR.UGControls
 {
-    using AsyncClient.DataTypes;
     using AsyncClient.DataTypes.Enums;
     using AsyncClient.DataTypes.Full;
     using CustomControls.OS;

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
-using AsyncClient;
 using AsyncClient.DataTypes.Enums;
-using AsyncClient.DataTypes.Full;
 using AsyncClient.SearchSystem;
 using WELVATOR.UGControls;
-using ContentAlignment = System.Drawing.ContentAlignment;
 
 namespace WELVATOR.UserControls {
 	/// <summary>
