@@ -285,7 +285,7 @@ namespace WELVATOR.UGControls
             {
                 ItemInfo itemInfo = ListItems[clickedItem.Index].item_info;
 
-                SetItemCheck((ObjId)(itemInfo.Description), itemInfo.Checked); // Set checked
+                SetItemCheck(itemInfo.Description, itemInfo.Checked); // Set checked
 
                 if (UGItemChecked != null)
                     UGItemChecked(sender, new UGItemCheckedEventArgs(itemInfo));
@@ -307,7 +307,7 @@ namespace WELVATOR.UGControls
                     // changes state
 
                     clickedItem.SetChecked(!clickedItem.Checked);
-                    SetItemCheck((ObjId)clickedItem.item_info.Description, clickedItem.item_info.Checked); // Set checked
+                    SetItemCheck(clickedItem.item_info.Description, clickedItem.item_info.Checked); // Set checked
 
                     if (UGItemChecked != null)
                     {
@@ -808,7 +808,7 @@ namespace WELVATOR.UGControls
         private void InsertItemIntoSortedList(UGListItem item)
         {
             //Get sorted Dictionary of child nodes of the item's parent
-            Dictionary<string, ItemInfo> list = GetSortedList(((ObjId)item.item_info.Description).Parent.Id, item);
+            Dictionary<string, ItemInfo> list = GetSortedList(item.item_info.Description.Parent.Id, item);
 
             if (list == null)
                 throw new NullReferenceException("Sorted list is null.");
@@ -890,13 +890,13 @@ namespace WELVATOR.UGControls
 
             if (nParam == 16)
             {
-                if (bLi1_type && bLi2_type != false)
+                if (bLi1_type && bLi2_type)
                 {
                     int nDigit1 = ((SimpleField)li1.item_info.Data[nCol]).Digit;
                     int nDigit2 = ((SimpleField)li2.item_info.Data[nCol]).Digit;
                     nRes = CompareDigit(nDigit1, nDigit2);
                 }
-                else if (!bLi1_type && bLi2_type != false)
+                else if (!bLi1_type && bLi2_type)
                     nRes = 1;
                 else if (bLi1_type && !bLi2_type)
                     nRes = -1;
@@ -907,14 +907,14 @@ namespace WELVATOR.UGControls
             }
             if (nParam == 8)
             {
-                if (bLi1_type && bLi2_type != false)
+                if (bLi1_type && bLi2_type)
                 {
                     DateTime dtDigit1 = ((SimpleField)li1.item_info.Data[nCol]).Time;
                     DateTime dtDigit2 = ((SimpleField)li2.item_info.Data[nCol]).Time;
 
                     nRes = CompareDateTime(dtDigit1, dtDigit2);
                 }
-                else if (!bLi1_type && bLi2_type != false)
+                else if (!bLi1_type && bLi2_type)
                     nRes = 1;
                 else if (bLi1_type && !bLi2_type)
                     nRes = -1;
@@ -925,13 +925,13 @@ namespace WELVATOR.UGControls
             }
             if (nParam == 4)
             {
-                if (bLi1_type && bLi2_type != false)
+                if (bLi1_type && bLi2_type)
                 {
                     int nIconId1 = ((SimpleField)li1.item_info.Data[nCol]).Icon;
                     int nIconId2 = ((SimpleField)li2.item_info.Data[nCol]).Icon;
                     nRes = CompareDigit(nIconId1, nIconId2);
                 }
-                else if (!bLi1_type && bLi2_type != false)
+                else if (!bLi1_type && bLi2_type)
                     nRes = 1;
                 else if (bLi1_type && !bLi2_type)
                     nRes = -1;
@@ -942,14 +942,14 @@ namespace WELVATOR.UGControls
             }
             if (nParam == 1)
             {
-                if (bLi1_type && bLi2_type != false)
+                if (bLi1_type && bLi2_type)
                 {
                     string search = ((SimpleField)li1.item_info.Data[nCol]).Text;
                     string sName2 = ((SimpleField)li2.item_info.Data[nCol]).Text;
 
                     nRes = -String.Compare(search, sName2, true);
                 }
-                else if (!bLi1_type && bLi2_type != false)
+                else if (!bLi1_type && bLi2_type)
                     nRes = 1;
                 else if (bLi1_type && !bLi2_type)
                     nRes = -1;
@@ -1199,7 +1199,7 @@ namespace WELVATOR.UGControls
                 if (find_index != -1)
                 {
                     if (!isChecked)
-                        retIds.RemoveAt((int)find_index);
+                        retIds.RemoveAt(find_index);
                 }
                 else
                 {
@@ -1253,7 +1253,7 @@ namespace WELVATOR.UGControls
 
         public void SetItemCheck(ItemInfo itemInfo)
         {
-            SetItemCheck((ObjId)itemInfo.Description, itemInfo.Checked);
+            SetItemCheck(itemInfo.Description, itemInfo.Checked);
         }
 
         public bool SelectFirstItem()

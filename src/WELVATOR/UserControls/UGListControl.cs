@@ -358,7 +358,7 @@ namespace WELVATOR.UserControls
                             {
                                 foreach (KeyValuePair<string, ItemInfo> kvp in sortedList)
                                 {
-                                    ItemInfo info = (ItemInfo)kvp.Value;
+                                    ItemInfo info = kvp.Value;
                                     info.Checked = (oc1.state == (int)TreeStateIndex.confirmed);
                                     if (ItemList.CurrentNodeId != null && ItemList.CurrentNodeId == oc1.obj_id)
                                     {
@@ -591,7 +591,7 @@ namespace WELVATOR.UserControls
 
                     if (((ulong)info.Items.Count < node.TotalItemsCount) && (node.ItemsCount != node.TotalItemsCount) && (info.Items.Count > 0))
                     {
-                        if (allChecked == true)
+                        if (allChecked)
                         {
                             allChecked = false;
                         }
@@ -656,7 +656,7 @@ namespace WELVATOR.UserControls
                 }
                 else
                 {
-                    if (childPart == false)
+                    if (!childPart)
                     {
                         node.StateImageIndex = 0;
                     }
