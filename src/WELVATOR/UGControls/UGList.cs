@@ -850,8 +850,6 @@ namespace WELVATOR.UGControls
                     }
                     NodesItems.Add(id, tempList);
                 }
-                Dictionary<string, ItemInfo> lstItems;
-                NodesItems.TryGetValue(id, out lstItems);
                 return NodesItems[id];
             }
             catch (Exception)
@@ -1176,14 +1174,11 @@ namespace WELVATOR.UGControls
 
             try
             {
-                ulong a = 0;
                 ulong parent_id = objId.Parent.Id;
 
-                List<ObjId> nodelist;
                 if (!NodesCheckedItems.ContainsKey(parent_id))
                 {
-                    nodelist = new List<ObjId>();
-                    NodesCheckedItems.Add(parent_id, nodelist);
+                    NodesCheckedItems.Add(parent_id, new List<ObjId>());
                 }
                 List<ObjId> retIds = NodesCheckedItems[parent_id];
 
@@ -1229,14 +1224,13 @@ namespace WELVATOR.UGControls
                     }
                 }
 
-                a = (ulong)retIds.Count;
                 var oCount = new ObjCount();
                 oCount.obj_id = new ObjId();
                 oCount.obj_id.Id = objId.Parent.Id;
                 oCount.obj_id.RootId = objId.Parent.RootId;
                 oCount.obj_id.SubId = objId.Parent.SubId;
                 oCount.obj_id.Type = objId.Parent.Type;
-                oCount.count = a;
+                oCount.count = (ulong)retIds.Count;
 
                 if (_controller != null)
                     _controller.Notify(UGCommand.ItemCheckChanged, oCount);

@@ -176,8 +176,7 @@ namespace WELVATOR.UGControls
             }
             // A parent equal to a default ObjId marks the top of the tree, and that node becomes
             // RootNode.
-            ObjId id = new ObjId();
-            if (node.Description.Parent == id)
+            if (node.Description.Parent == new ObjId())
             {
                 ControlAdd(Nodes, newNode, false);
                 RootNode = newNode;
@@ -389,8 +388,7 @@ namespace WELVATOR.UGControls
                         // Indices 0 and 1 belong to the status icons, so IconId 0 maps to image 2
                         // and IconId 3 to image 5. IconId -10 maps to the last image in ImageList.
                         // Other negative values keep the default image.
-                        int num = 2;
-                        node.ImageIndex = node.node_info.IconId + num;
+                        node.ImageIndex = node.node_info.IconId + 2;
                         node.SelectedImageIndex = node.ImageIndex;
                     }
                     else if (node.node_info.IconId == -10)
@@ -519,8 +517,7 @@ namespace WELVATOR.UGControls
 
         public static ObjId GetObjId(NodeInfo node)
         {
-            ObjId id = node.Description.obj_id;
-            return id;
+            return node.Description.obj_id;
         }
 
         /// <summary>

@@ -575,7 +575,6 @@ namespace WELVATOR.UserControls
             bool oneChecked = false;
                 if (node != null)
                 {
-                    UGTree tree1 = mform.GetTreeView().GetTree();
                     NodeInfo info = node.node_info;
                     for (int i = 0; i < info.Items.Count; i++)
                     {
@@ -638,7 +637,6 @@ namespace WELVATOR.UserControls
                         childPart = true;
                     }
                 }
-                NodeInfo ninfo = node.node_info;
                 if (allChecked)
                 {
                     if (childChecked)

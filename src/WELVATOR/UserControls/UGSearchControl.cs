@@ -141,9 +141,8 @@ namespace WELVATOR.UserControls {
                     Invoke(method2);
                     break;
                 case UGCommand.UpdateMarkAll:
-                    var ok = (bool) obj;
                     _acceptMarkAllCheckedChanged = false;
-                    cbMarkAll.Checked = ok;
+                    cbMarkAll.Checked = (bool)obj;
                     _acceptMarkAllCheckedChanged = true;
                     break;
                 default:

@@ -217,8 +217,7 @@ namespace WELVATOR.UserControls
             {
                 if (!m_silent_mode)
                 {
-                    ObjId id;
-                    id = NodeTree.CreateObjId(ulong.MaxValue);
+                    ObjId id = NodeTree.CreateObjId(ulong.MaxValue);
                     UGTreeNode rootNode = NodeTree.GetRootNode();
                     if (rootNode != null)
                     {
@@ -316,8 +315,7 @@ namespace WELVATOR.UserControls
             {
                 return QueryState.qsOk;
             }
-            ObjId id;
-            id = NodeTree.CreateObjId(ulong.MaxValue);
+            ObjId id = NodeTree.CreateObjId(ulong.MaxValue);
             if (NodeTree.ContainElement(id))
             {
                 NodeTree.DeleteProcessingNode();
@@ -600,45 +598,42 @@ namespace WELVATOR.UserControls
                     break;
                 case UGCommand.DspchNotifyGot:
                     {
-                        MethodInvoker del = null;
-
                         var notify = (Notify)obj;
                         if (notify.Code == NotifyCode.NDRRequestCompleted)
                         {
-                            if (del == null)
-                                del = new MethodInvoker(() =>
+                            var del = new MethodInvoker(() =>
+                                {
+                                    try
                                     {
-                                        try
+                                        if (!m_silent_mode)
                                         {
-                                            if (!m_silent_mode)
+                                            var rootNode = NodeTree.GetRootNode();
+                                            if (rootNode != null)
                                             {
-                                                var rootNode = NodeTree.GetRootNode();
-                                                if (rootNode != null)
+                                                if ((notify.Description != "Internal") ||
+                                                    ((rootNode.Nodes.Count == 1) &&
+                                                     (rootNode.Nodes[0].Text == UGStrings.ProcessingText)))
                                                 {
-                                                    if ((notify.Description != "Internal") ||
-                                                        ((rootNode.Nodes.Count == 1) &&
-                                                         (rootNode.Nodes[0].Text == UGStrings.ProcessingText)))
-                                                    {
-                                                        rootNode.Nodes.Clear();
-                                                        rootNode.StateImageIndex = 0;
-                                                        NodeTree.AddProcessingNode(ProcessingNodeStatus.Ndr);
+                                                    rootNode.Nodes.Clear();
+                                                    rootNode.StateImageIndex = 0;
+                                                    NodeTree.AddProcessingNode(ProcessingNodeStatus.Ndr);
 
-                                                        NodeTree.HideCheckBox(rootNode);
-                                                        foreach (UGTreeNode node in rootNode.Nodes)
-                                                        {
-                                                            NodeTree.HideCheckBox(node);
-                                                        }
-                                                        NodeTree.EnableCheckBoxes = false;
+                                                    NodeTree.HideCheckBox(rootNode);
+                                                    foreach (UGTreeNode node in rootNode.Nodes)
+                                                    {
+                                                        NodeTree.HideCheckBox(node);
                                                     }
+                                                    NodeTree.EnableCheckBoxes = false;
                                                 }
                                             }
                                         }
-                                        catch (Exception ex)
-                                        {
-                                            mPublisher.Log(LogType.error, String.Format("Exception was raised. Message: {0};\nStack: {1}", ex.Message, ex.StackTrace));
-                                        }
                                     }
-                                    );
+                                    catch (Exception ex)
+                                    {
+                                        mPublisher.Log(LogType.error, String.Format("Exception was raised. Message: {0};\nStack: {1}", ex.Message, ex.StackTrace));
+                                    }
+                                }
+                                );
 
                             if (this.InvokeRequired)
                             {
@@ -656,8 +651,7 @@ namespace WELVATOR.UserControls
                             {
                                 if (mPublisher.Inst.CurrentProduct.ToLower() == "msr")
                                     NodeTree.DeleteProcessingNode();
-                                var rn = NodeTree.GetRootNode();
-                                NodeTree.SelectedNode = rn;
+                                NodeTree.SelectedNode = NodeTree.GetRootNode();
                             });
                             this.Invoke(del1);
                         }
@@ -912,11 +906,10 @@ namespace WELVATOR.UserControls
                 nodeCheck = 0;
             }
 
-            var itemInfo = item;
-            itemInfo.Checked = Convert.ToBoolean(nodeCheck);
-            if (itemInfo.Description.obj_id.Parent.Id == nodeInfo.Description.obj_id.Id)
+            item.Checked = Convert.ToBoolean(nodeCheck);
+            if (item.Description.obj_id.Parent.Id == nodeInfo.Description.obj_id.Id)
             {
-                node.AddItemInfo(itemInfo);
+                node.AddItemInfo(item);
             }
         }
 
@@ -930,9 +923,7 @@ namespace WELVATOR.UserControls
 
         public UGTreeNode GetItemParentNodeById(ObjId objId)
         {
-            UGTreeNode retVal = NodeTree.FindParentNodeById(objId, NodeTree.Nodes);
-
-            return retVal;
+            return NodeTree.FindParentNodeById(objId, NodeTree.Nodes);
         }
         internal UGTreeNode GetParentItem(UGTreeNode node)
         {
@@ -998,8 +989,6 @@ namespace WELVATOR.UserControls
 
             if (result == DialogResult.OK)
             {
-                SelectedString = "";
-
                 SelectedString = CollectNames();
 
                 mPublisher.GetMainForm().GetSearchControl().SetSearchInText(SelectedString);
