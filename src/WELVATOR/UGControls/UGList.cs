@@ -78,7 +78,7 @@ namespace WELVATOR.UGControls
         public const int HDF_SORTUP = 0x0400;
         public const int HDF_SORTDOWN = 0x0200;
 
-        public const int LVM_GETHEADER = 4096 + 31;
+        public const int LVM_GETHEADER = LVM_FIRST + 31;
 
         public const int HDM_GETITEM = 4608 + 11;
         public const int HDM_SETITEM = 4608 + 12;
@@ -138,12 +138,12 @@ namespace WELVATOR.UGControls
 
         public void UpdateListview()
         {
-            if (is_sorting && horzScrollPos != GetScrollPos(this.Handle, 0))
+            if (is_sorting && horzScrollPos != GetScrollPos(this.Handle, SBS_HORZ))
             {
                 //Locks the control from Paint until the Unlock method is called
                 LockWindowUpdate(this.Handle);
                 //Restores the scrollbar to the position before rearranging the items
-                SetScrollPos(this.Handle, 0, horzScrollPos, true);
+                SetScrollPos(this.Handle, SBS_HORZ, horzScrollPos, true);
                 //Unlocks the control
                 LockWindowUpdate(new IntPtr(0));
             }
@@ -1007,7 +1007,7 @@ namespace WELVATOR.UGControls
             {
                 try
                 {
-                    horzScrollPos = GetScrollPos(Handle, 0);
+                    horzScrollPos = GetScrollPos(Handle, SBS_HORZ);
 
                     if (action)
                         return;
@@ -1111,7 +1111,7 @@ namespace WELVATOR.UGControls
                 m.Msg = 0x0;
             }
             if (m.Msg == 276)
-                horzScrollPos = GetScrollPos(Handle, 0);
+                horzScrollPos = GetScrollPos(Handle, SBS_HORZ);
 
             base.WndProc(ref m);
         }

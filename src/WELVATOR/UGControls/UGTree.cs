@@ -424,8 +424,8 @@ namespace WELVATOR.UGControls
                     }
                     node.StateImageIndex = 1;
                 }
-                // Id 1 is TREE_ROOT; the root expands as soon as it is added.
-                if (node.node_info.Description.Id == 1L)
+                // The root expands as soon as it is added.
+                if (node.node_info.Description.Id == TREE_ROOT)
                 {
                     node.Expand();
                 }

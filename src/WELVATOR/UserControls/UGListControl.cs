@@ -544,7 +544,7 @@ namespace WELVATOR.UserControls
             do
             {
                 NodeInfo info = hFrom.node_info;
-                if ((info != null) && (info.Description.Id != ulong.MaxValue))
+                if ((info != null) && (info.Description.Id != UGTree.PROCESS))
                 {
                     for (int i = 0; i < info.Items.Count; i++)
                     {

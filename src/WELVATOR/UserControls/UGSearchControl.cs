@@ -79,8 +79,8 @@ namespace WELVATOR.UserControls {
             linkNext.Enabled =
             linkPrevoius.Enabled = ugSearchHtmlControl1.PageCount > 1;
 
-            var i1 = currentPage*30 + 1;
-            var i2 = i1 + 30 - 1;
+            var i1 = currentPage*UGSearchHtmlControl.PageSize + 1;
+            var i2 = i1 + UGSearchHtmlControl.PageSize - 1;
             if (i2 > ugSearchHtmlControl1.RealItemCount)
                 i2 = ugSearchHtmlControl1.RealItemCount;
             linkPrevoius.Enabled = currentPage > 0;

@@ -217,7 +217,7 @@ namespace WELVATOR.UserControls
             {
                 if (!m_silent_mode)
                 {
-                    ObjId id = NodeTree.CreateObjId(ulong.MaxValue);
+                    ObjId id = NodeTree.CreateObjId(UGTree.PROCESS);
                     UGTreeNode rootNode = NodeTree.GetRootNode();
                     if (rootNode != null)
                     {
@@ -315,7 +315,7 @@ namespace WELVATOR.UserControls
             {
                 return QueryState.qsOk;
             }
-            ObjId id = NodeTree.CreateObjId(ulong.MaxValue);
+            ObjId id = NodeTree.CreateObjId(UGTree.PROCESS);
             if (NodeTree.ContainElement(id))
             {
                 NodeTree.DeleteProcessingNode();
@@ -512,7 +512,7 @@ namespace WELVATOR.UserControls
             if (node != null)
             {
                 ObjId id = UGTree.GetObjId(node.node_info);
-                if (id.Id != 1 && !node.NodesAsked)
+                if (id.Id != UGTree.TREE_ROOT && !node.NodesAsked)
                 {
                     node.NodesAsked = true;
                     mPublisher.GetSubLayer(id);
@@ -683,7 +683,7 @@ namespace WELVATOR.UserControls
                                 if (treeItem.Nodes.Count == 1 && !treeItem.AllNodesGot)
                                 {
                                     var singleChildNode = treeItem.Nodes[0] as UGTreeNode;
-                                    if (singleChildNode != null && singleChildNode.node_info.Description.obj_id.Id == ulong.MaxValue - 1) //empty/processing cases
+                                    if (singleChildNode != null && singleChildNode.node_info.Description.obj_id.Id == UGTree.FAKEELEM) //empty/processing cases
                                     {
                                         allChecked = false;
                                         noneChecked = false;
@@ -1091,18 +1091,17 @@ namespace WELVATOR.UserControls
             string nameStr = "";
             if (SelectedNodes.Count == 0)
             {
-                nameStr = "Entire database";
-                return nameStr;
+                return UGStrings.EntireDbText;
             }
 
             foreach (UGTreeNode node in SelectedNodes)
             {
                 if (node.Parent == null)
                 {
-                    nameStr = "Entire database";
+                    nameStr = UGStrings.EntireDbText;
                     break;
                 }
-                if ((node.node_info.Description.Id != ulong.MaxValue) && (node.node_info.Description.Id != ulong.MaxValue - 1))
+                if ((node.node_info.Description.Id != UGTree.PROCESS) && (node.node_info.Description.Id != UGTree.FAKEELEM))
                 {
                     nameStr += node.FullPath + "; ";
                 }
