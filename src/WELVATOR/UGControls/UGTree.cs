@@ -239,12 +239,12 @@ namespace WELVATOR.UGControls
                 if (targetNode.node_info.CountType != SubView.SV_None)
                 {
                     // A sub count on an SV_Total node leaves the label as it is.
-                    if (!(!is_sub || (targetNode.node_info.CountType != SubView.SV_Total)))
+                    if (is_sub && (targetNode.node_info.CountType == SubView.SV_Total))
                     {
                         return;
                     }
                     string text = targetNode.Text + string.Format(" ({0})", count.ToString());
-                    if ((is_sub && (targetNode.node_info.CountType == SubView.SV_Sub)) || (!(is_sub || (targetNode.node_info.CountType != SubView.SV_Total))))
+                    if ((is_sub && (targetNode.node_info.CountType == SubView.SV_Sub)) || (!is_sub && (targetNode.node_info.CountType == SubView.SV_Total)))
                     {
                         ModifyNodeText(targetNode, text);
                     }
