@@ -17,7 +17,6 @@ namespace WELVATOR.UserControls {
 		private Thread SearchThread;
 		private volatile bool _stopSearchFlag;
 		private int _totalFound;
-		private bool _markAll;
 		private readonly FindQuery _searchQuery = new FindQuery();
 		private readonly IndexInfo _searchIndexInfo = new IndexInfo();
 		private bool _acceptMarkAllCheckedChanged = true;
