@@ -527,15 +527,15 @@ namespace WELVATOR.UGControls
         /// </summary>
         public void HideCheckBox(UGTreeNode node)
         {
-            TVITEM Item = new TVITEM();
-            Item.hItem = node.Handle;
-            Item.mask = TVIF_STATE;
-            Item.stateMask = TVIS_STATEIMAGEMASK;
-            Item.state = 0;
-            IntPtr Bufor = Marshal.AllocHGlobal(Marshal.SizeOf(Item));
-            Marshal.StructureToPtr(Item, Bufor, false);
-            SendMessage(this.Handle, TVM_SETITEM, IntPtr.Zero, Bufor);
-            Marshal.FreeHGlobal(Bufor);
+            TVITEM item = new TVITEM();
+            item.hItem = node.Handle;
+            item.mask = TVIF_STATE;
+            item.stateMask = TVIS_STATEIMAGEMASK;
+            item.state = 0;
+            IntPtr buffer = Marshal.AllocHGlobal(Marshal.SizeOf(item));
+            Marshal.StructureToPtr(item, buffer, false);
+            SendMessage(this.Handle, TVM_SETITEM, IntPtr.Zero, buffer);
+            Marshal.FreeHGlobal(buffer);
         }
 
 
@@ -565,47 +565,45 @@ namespace WELVATOR.UGControls
                     && !_ThemeOpened)
                 {
                         
-                    Size _Size = this.StateImageList.ImageSize;
                     //Получение Bitmap и Graphics для рисования
-                    Bitmap Bitmap = new Bitmap(_Size.Width, this.StateImageList.ImageSize.Height);
-                    Graphics Graphics = Graphics.FromImage(Bitmap);
-                    Rectangle ImageRect = new Rectangle(0, 0, Bitmap.Width, Bitmap.Height);
+                    Bitmap bitmap = new Bitmap(this.StateImageList.ImageSize.Width, this.StateImageList.ImageSize.Height);
+                    Graphics graphics = Graphics.FromImage(bitmap);
 
-                    RECT Rect = new RECT(ImageRect);
+                    RECT rect = new RECT(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
 
                     // Image order must stay 0 unchecked, 1 checked, 2 mixed, because the rest of
                     // the class reads StateImageIndex that way.
                     this.StateImageList.Images.Clear();
 
                     //Обработка невыбранного чекбокса
-                    IntPtr _Hdc = Graphics.GetHdc();
+                    IntPtr hdc = graphics.GetHdc();
 
                     // Part 3 is the checkbox part of the Button theme. States 1, 5 and 9 are its
                     // normal unchecked, checked and mixed looks.
-                    NativeMethods.DrawThemeBackground(_Theme, _Hdc, 3, 1, ref Rect, ref Rect);
+                    NativeMethods.DrawThemeBackground(_Theme, hdc, 3, 1, ref rect, ref rect);
 
-                    Graphics.ReleaseHdc(_Hdc);
+                    graphics.ReleaseHdc(hdc);
 
-                    StateImageList.Images.Add(Bitmap);
+                    StateImageList.Images.Add(bitmap);
 
                     //Обработка выбранного чекбокса
-                    _Hdc = Graphics.GetHdc();
+                    hdc = graphics.GetHdc();
 
-                    NativeMethods.DrawThemeBackground(_Theme, _Hdc, 3, 5, ref Rect, ref Rect);
+                    NativeMethods.DrawThemeBackground(_Theme, hdc, 3, 5, ref rect, ref rect);
 
-                    Graphics.ReleaseHdc(_Hdc);
+                    graphics.ReleaseHdc(hdc);
 
-                    StateImageList.Images.Add(Bitmap);
+                    StateImageList.Images.Add(bitmap);
 
                     //Обработка серого чекбокса
-                    _Hdc = Graphics.GetHdc();
+                    hdc = graphics.GetHdc();
 
-                    NativeMethods.DrawThemeBackground(_Theme, _Hdc, 3, 9, ref Rect, ref Rect);
+                    NativeMethods.DrawThemeBackground(_Theme, hdc, 3, 9, ref rect, ref rect);
 
-                    Graphics.ReleaseHdc(_Hdc);
+                    graphics.ReleaseHdc(hdc);
 
-                    StateImageList.Images.Add(Bitmap);
-                    Graphics.Dispose();
+                    StateImageList.Images.Add(bitmap);
+                    graphics.Dispose();
                     _ThemeOpened = true;
                     return;
                 }
@@ -634,8 +632,8 @@ namespace WELVATOR.UGControls
                 var ugContainer = Parent as UGContainer;
                 if (ugContainer != null)
                 {
-                    UGController UGController = ugContainer.GetPublisher();
-                    if (node != null && !UGController.is_silent_mode)
+                    UGController publisher = ugContainer.GetPublisher();
+                    if (node != null && !publisher.is_silent_mode)
                     {
                         SetNextState(node);
                     }
@@ -717,8 +715,8 @@ namespace WELVATOR.UGControls
                 items.checked_items = ids;
                 int cnt = ids.Count;
                 var ugContainer = Parent as UGContainer;
-                UGController UGController = ugContainer.GetPublisher();
-                UGController.Notify(UGCommand.GetCheckedItems, items);
+                UGController publisher = ugContainer.GetPublisher();
+                publisher.Notify(UGCommand.GetCheckedItems, items);
                 // The controller's items are the growth of ids: 3 ids before and 5 after adds 2.
                 _checkedItemsCount += items.checked_items.Count - cnt;
                 
@@ -740,10 +738,10 @@ namespace WELVATOR.UGControls
             {
                 var ugContainer = Parent as UGContainer;
                 if (ugContainer == null) return;
-                UGController UGController = ugContainer.GetPublisher();
+                UGController publisher = ugContainer.GetPublisher();
                 if (sender.StateImageIndex != 0)
                 {
-                    UGController.Notify(UGCommand.CheckStateInform, true);
+                    publisher.Notify(UGCommand.CheckStateInform, true);
                     // Counters are reset before FillCheckedElementsList adds to them.
                     _checkedItemsCount = 0;
                     _checkedNodesCount = 0;
@@ -754,14 +752,14 @@ namespace WELVATOR.UGControls
                 {
                     _checkedItemsCount = 0;
                     _checkedNodesCount = 0;
-                    UGController.Notify(UGCommand.CheckStateInform, false);
+                    publisher.Notify(UGCommand.CheckStateInform, false);
                 }
                 CheckedElementsCnt cnt = new CheckedElementsCnt();
                 cnt.checked_itemes = _checkedItemsCount;
                 cnt.checked_nodes = _checkedNodesCount;
-                if (!UGController.is_silent_mode)
+                if (!publisher.is_silent_mode)
                 {
-                    UGController.Notify(UGCommand.FillCheckedElementsCount, cnt);
+                    publisher.Notify(UGCommand.FillCheckedElementsCount, cnt);
                 }
                 return;
             }
@@ -880,9 +878,9 @@ namespace WELVATOR.UGControls
                 if (StateImageList == null) return;
                 if (node == null) return;
 
-                int newCheckState = node.StateImageIndex;
+                int checkState = node.StateImageIndex;
                 int switchTo = 1;
-                if (newCheckState != 0) //esli cheknuli
+                if (checkState != 0) //esli cheknuli
                 {
                     switchTo = 0;
                 }
@@ -908,7 +906,7 @@ namespace WELVATOR.UGControls
             var ugContainer = Parent as UGContainer;
             if (ugContainer != null)
             {
-                UGController UGController = ugContainer.GetPublisher();
+                UGController publisher = ugContainer.GetPublisher();
                 ObjCount pcount = new ObjCount();
                 pcount.state = state;
                 pcount.obj_id = node.node_info.Description.obj_id;
@@ -921,7 +919,7 @@ namespace WELVATOR.UGControls
                     node.CheckedItemsCount = node.TotalItemsCount;
                 }
                 accept_list_checks = false;
-                UGController.Notify(UGCommand.NodeCheckChanged, pcount);
+                publisher.Notify(UGCommand.NodeCheckChanged, pcount);
             }
             // Reset even when there is no container to notify.
             accept_list_checks = true;
