@@ -30,7 +30,7 @@ namespace WELVATOR.UserControls {
 		private System.Windows.Forms.Panel panel2;
 		private System.Windows.Forms.Panel pTopControls;
 		private System.Windows.Forms.LinkLabel linkNext;
-		private System.Windows.Forms.LinkLabel linkPrevoius;
+		private System.Windows.Forms.LinkLabel linkPrevious;
 		private System.Windows.Forms.Label lCurrentItems;
 		private System.Windows.Forms.Button bSort;
 		private System.Windows.Forms.CheckBox cbMarkAll;
@@ -76,7 +76,7 @@ namespace WELVATOR.UserControls {
 			this.panel2 = new System.Windows.Forms.Panel();
 			this.pTopControls = new System.Windows.Forms.Panel();
 			this.linkNext = new System.Windows.Forms.LinkLabel();
-			this.linkPrevoius = new System.Windows.Forms.LinkLabel();
+			this.linkPrevious = new System.Windows.Forms.LinkLabel();
 			this.lCurrentItems = new System.Windows.Forms.Label();
 			this.bSort = new System.Windows.Forms.Button();
 			this.ilSort = new System.Windows.Forms.ImageList(this.components);
@@ -331,7 +331,7 @@ namespace WELVATOR.UserControls {
 			this.pTopControls.AutoSize = true;
 			this.pTopControls.BackColor = System.Drawing.SystemColors.Window;
 			this.pTopControls.Controls.Add(this.linkNext);
-			this.pTopControls.Controls.Add(this.linkPrevoius);
+			this.pTopControls.Controls.Add(this.linkPrevious);
 			this.pTopControls.Controls.Add(this.lCurrentItems);
 			this.pTopControls.Controls.Add(this.bSort);
 			this.pTopControls.Controls.Add(this.cbMarkAll);
@@ -355,17 +355,17 @@ namespace WELVATOR.UserControls {
 			this.linkNext.Visible = false;
 			this.linkNext.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkNext_LinkClicked);
 			// 
-			// linkPrevoius
+			// linkPrevious
 			// 
-			this.linkPrevoius.AutoSize = true;
-			this.linkPrevoius.Location = new System.Drawing.Point(320, 16);
-			this.linkPrevoius.Name = "linkPrevoius";
-			this.linkPrevoius.Size = new System.Drawing.Size(57, 13);
-			this.linkPrevoius.TabIndex = 24;
-			this.linkPrevoius.TabStop = true;
-			this.linkPrevoius.Text = "< Previous";
-			this.linkPrevoius.Visible = false;
-			this.linkPrevoius.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkPrevoius_LinkClicked);
+			this.linkPrevious.AutoSize = true;
+			this.linkPrevious.Location = new System.Drawing.Point(320, 16);
+			this.linkPrevious.Name = "linkPrevious";
+			this.linkPrevious.Size = new System.Drawing.Size(57, 13);
+			this.linkPrevious.TabIndex = 24;
+			this.linkPrevious.TabStop = true;
+			this.linkPrevious.Text = "< Previous";
+			this.linkPrevious.Visible = false;
+			this.linkPrevious.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkPrevious_LinkClicked);
 			// 
 			// lCurrentItems
 			// 

@@ -67,7 +67,7 @@ namespace WELVATOR.UserControls {
         void ugSearchHtmlControl1_PageChanged(int currentPage)
         {
             linkNext.Visible =
-            linkPrevoius.Visible =
+            linkPrevious.Visible =
             lCurrentItems.Visible =
             cbSort.Visible =
             cbShowAll.Visible =
@@ -76,15 +76,15 @@ namespace WELVATOR.UserControls {
 
             cbShowAll.Enabled =
             linkNext.Enabled =
-            linkPrevoius.Enabled = ugSearchHtmlControl1.PageCount > 1;
+            linkPrevious.Enabled = ugSearchHtmlControl1.PageCount > 1;
 
-            var i1 = currentPage*UGSearchHtmlControl.PageSize + 1;
-            var i2 = i1 + UGSearchHtmlControl.PageSize - 1;
-            if (i2 > ugSearchHtmlControl1.RealItemCount)
-                i2 = ugSearchHtmlControl1.RealItemCount;
-            linkPrevoius.Enabled = currentPage > 0;
+            var first = currentPage*UGSearchHtmlControl.PageSize + 1;
+            var last = first + UGSearchHtmlControl.PageSize - 1;
+            if (last > ugSearchHtmlControl1.RealItemCount)
+                last = ugSearchHtmlControl1.RealItemCount;
+            linkPrevious.Enabled = currentPage > 0;
             linkNext.Enabled = currentPage < ugSearchHtmlControl1.PageCount - 1;
-            lCurrentItems.Text = string.Format(UGStrings.SearchMatchesMask, i1, i2, ugSearchHtmlControl1.RealItemCount);
+            lCurrentItems.Text = string.Format(UGStrings.SearchMatchesMask, first, last, ugSearchHtmlControl1.RealItemCount);
             if (lCurrentItems.Left + lCurrentItems.Width + 6 > linkNext.Left)
             {
                 linkNext.Left = lCurrentItems.Left + lCurrentItems.Width + 6;
@@ -194,12 +194,12 @@ namespace WELVATOR.UserControls {
 				return;
 			}
 		    
-		    var textOnlyOneDateText = 0;
+		    var emptyDateCount = 0;
             if (string.IsNullOrEmpty(GetSearchFieldText(SearchField.DateTo)))
-                textOnlyOneDateText++;
+                emptyDateCount++;
             if (string.IsNullOrEmpty(GetSearchFieldText(SearchField.DateFrom)))
-                textOnlyOneDateText++;
-            if (textOnlyOneDateText == 1)
+                emptyDateCount++;
+            if (emptyDateCount == 1)
             {
                 ShowInvalidFormatBox();
                 return;
@@ -453,7 +453,7 @@ namespace WELVATOR.UserControls {
             cbShowAll.Enabled = enable;
             bSort.Enabled = enable;
             cbSort.Enabled = enable;
-            linkPrevoius.Enabled = enable;
+            linkPrevious.Enabled = enable;
             linkNext.Enabled = enable;
 		}
 
@@ -559,7 +559,7 @@ namespace WELVATOR.UserControls {
             }
         }
 
-        private void linkPrevoius_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkPrevious_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             ugSearchHtmlControl1.GoPrevious();
         }
@@ -574,7 +574,7 @@ namespace WELVATOR.UserControls {
             if (cbShowAll.Checked)
             {
                 ugSearchHtmlControl1.ShowAllItems();
-                linkNext.Visible = linkPrevoius.Visible = false;
+                linkNext.Visible = linkPrevious.Visible = false;
                 lCurrentItems.Text = string.Format(UGStrings.FoundMatchesMask,
                                                        ugSearchHtmlControl1.RealItemCount);
             }
