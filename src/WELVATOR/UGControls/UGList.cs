@@ -942,10 +942,10 @@ namespace WELVATOR.UGControls
             {
                 if (bLi1_type && bLi2_type)
                 {
-                    string search = ((SimpleField)li1.item_info.Data[nCol]).Text;
+                    string sName1 = ((SimpleField)li1.item_info.Data[nCol]).Text;
                     string sName2 = ((SimpleField)li2.item_info.Data[nCol]).Text;
 
-                    nRes = -String.Compare(search, sName2, true);
+                    nRes = -String.Compare(sName1, sName2, true);
                 }
                 else if (!bLi1_type && bLi2_type)
                     nRes = 1;
@@ -1184,11 +1184,10 @@ namespace WELVATOR.UGControls
 
                 int find_index = -1;
 
-                int xo;
-                for(xo = 0; xo < retIds.Count; xo++)
-                    if (retIds[xo].Id == objId.Id && retIds[xo].SubId == objId.SubId)
+                for (int i = 0; i < retIds.Count; i++)
+                    if (retIds[i].Id == objId.Id && retIds[i].SubId == objId.SubId)
                     {
-                        find_index = xo;
+                        find_index = i;
                         break;
                     }
                 if (find_index != -1)

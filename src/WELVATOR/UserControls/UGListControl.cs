@@ -162,7 +162,7 @@ namespace WELVATOR.UserControls
             if (e.NeedSyncSearchHtml)
             {
                 UGTreeNode node = mPublisher.GetMainForm().GetTreeView().GetItemParentNodeById(item.Description.obj_id);
-                SynchronizeSearchHtml2(node);
+                SynchronizeSearchHtml(node);
             }
         }
 
@@ -537,10 +537,10 @@ namespace WELVATOR.UserControls
             }
         }
 
-        public void SynchronizeSearchHtml2(UGTreeNode hFrom)
+        public void SynchronizeSearchHtml(UGTreeNode hFrom)
         {
             MainFrame mform = mPublisher.GetMainForm();
-            UGSearchHtmlControl HtmlCtrl = mform.GetSearchControl().GetHtmlCtrl();
+            UGSearchHtmlControl htmlCtrl = mform.GetSearchControl().GetHtmlCtrl();
             do
             {
                 NodeInfo info = hFrom.node_info;
@@ -548,12 +548,12 @@ namespace WELVATOR.UserControls
                 {
                     for (int i = 0; i < info.Items.Count; i++)
                     {
-                        HtmlCtrl.SetHtmlCheck(info.Items[i].Description, info.Items[i].Checked);
+                        htmlCtrl.SetHtmlCheck(info.Items[i].Description, info.Items[i].Checked);
                     }
                 }
                 for (int i = 0; i < hFrom.Nodes.Count; i++)
                 {
-                    SynchronizeSearchHtml2((UGTreeNode)hFrom.Nodes[i]);
+                    SynchronizeSearchHtml((UGTreeNode)hFrom.Nodes[i]);
                 }
                 hFrom = (UGTreeNode)hFrom.NextNode;
             } while (hFrom != null);

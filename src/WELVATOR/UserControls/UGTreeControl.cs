@@ -671,13 +671,13 @@ namespace WELVATOR.UserControls
                                 treeItem.CheckedItemsCount = cntToCount;
 
                                 bool allChecked = true;
-                                bool noneChecked = false;
+                                bool atLeastOneChecked = false;
                                 foreach (TreeNode node in treeItem.Nodes)
                                 {
                                     if (node.StateImageIndex == 0 || node.StateImageIndex == 2)
                                         allChecked = false;
                                     if (node.StateImageIndex != 0)
-                                        noneChecked = true;
+                                        atLeastOneChecked = true;
                                 }
 
                                 if (treeItem.Nodes.Count == 1 && !treeItem.AllNodesGot)
@@ -686,11 +686,11 @@ namespace WELVATOR.UserControls
                                     if (singleChildNode != null && singleChildNode.node_info.Description.obj_id.Id == UGTree.FAKEELEM) //empty/processing cases
                                     {
                                         allChecked = false;
-                                        noneChecked = false;
+                                        atLeastOneChecked = false;
                                     }
                                 }
 
-                                if ((!allChecked || treeItem.TotalNodesCount == 0) && (!noneChecked) && (cntToCount == 0))
+                                if ((!allChecked || treeItem.TotalNodesCount == 0) && (!atLeastOneChecked) && (cntToCount == 0))
                                 {
                                     treeItem.StateImageIndex = 0;
                                 }
@@ -700,7 +700,7 @@ namespace WELVATOR.UserControls
                                     {
                                         treeItem.StateImageIndex = 1;
                                     }
-                                    else if (noneChecked || (cntToCount > 0))
+                                    else if (atLeastOneChecked || (cntToCount > 0))
                                     {
                                         treeItem.StateImageIndex = 2;
                                     }
@@ -872,18 +872,18 @@ namespace WELVATOR.UserControls
 
         private void CheckElement(ItemInfo itemInfo)
         {
-            var _node = GetItemParentNodeById(itemInfo.Description);
-            if (_node != null)
+            var node = GetItemParentNodeById(itemInfo.Description);
+            if (node != null)
             {
-                var _nodeInfo = _node.node_info;
-                for (int i = 0; i < _nodeInfo.Items.Count; ++i)
+                var nodeInfo = node.node_info;
+                for (int i = 0; i < nodeInfo.Items.Count; ++i)
                 {
                     if (
-                        _nodeInfo.Items[i].Description.Id == itemInfo.Description.Id &&
-                        _nodeInfo.Items[i].Description.SubId == itemInfo.Description.SubId
+                        nodeInfo.Items[i].Description.Id == itemInfo.Description.Id &&
+                        nodeInfo.Items[i].Description.SubId == itemInfo.Description.SubId
                     )
                     {
-                        _nodeInfo.Items[i].Checked = itemInfo.Checked;
+                        nodeInfo.Items[i].Checked = itemInfo.Checked;
                         break;
                     }
                 }
