@@ -1,11 +1,5 @@
 using System;
-using System.Drawing;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using WELVATOR;
-using WELVATOR.UGControls;
-using activation;
-using orui_classic;
 
 namespace orui_classic
 {
