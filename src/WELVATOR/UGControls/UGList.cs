@@ -331,8 +331,8 @@ namespace WELVATOR.UGControls
             // repaint the item for ever
             if (Type.GetType("Mono.Runtime") == null)
             {
-            item.SetChecked(!item.item_info.Checked);
-            item.SetChecked(!item.item_info.Checked);
+                item.SetChecked(!item.item_info.Checked);
+                item.SetChecked(!item.item_info.Checked);
             }
         }
 
