@@ -156,17 +156,17 @@ namespace WELVATOR.UGControls
         }
 
         /// <summary>
-        /// Adds a node under its parent and returns it. Without useWidthFind, an existing node with
+        /// Adds a node under its parent and returns it. Without useBreadthFirst, an existing node with
         /// the same id is returned instead, so repeated deliveries do not duplicate. With
-        /// useWidthFind there is no duplicate check and the parent is looked up breadth-first. If
+        /// useBreadthFirst there is no duplicate check and the parent is looked up breadth-first. If
         /// no parent is found, the node is returned without being added to the tree.
         /// </summary>
-        public UGTreeNode AddElement(NodeInfo node, bool useWidthFind = false)
+        public UGTreeNode AddElement(NodeInfo node, bool useBreadthFirst = false)
         {
             UGTreeNode newNode = new UGTreeNode(node.Name, node);
             // Starts unchecked; once a parent is found, the parent's Checked is copied below.
             newNode.StateImageIndex = 0;
-            if (!useWidthFind)
+            if (!useBreadthFirst)
             {
                 UGTreeNode existingNode = FindNode(node.Description.obj_id, Nodes);
                 if (existingNode != null)
@@ -183,13 +183,13 @@ namespace WELVATOR.UGControls
                 return newNode;
             }
             UGTreeNode parentNode = null;
-            if (!useWidthFind)
+            if (!useBreadthFirst)
             {
                 parentNode = FindNode(node.Description.Parent, Nodes);
             }
             else
             {
-                parentNode = FindElementWidth(node.Description.Parent, Nodes);
+                parentNode = FindElementBreadthFirst(node.Description.Parent, Nodes);
             }
             if (parentNode != null)
             {
@@ -469,7 +469,7 @@ namespace WELVATOR.UGControls
         /// <summary>
         /// breadth-first searching with queue
         /// </summary>
-        public UGTreeNode FindElementWidth(BaseId id, TreeNodeCollection col)
+        public UGTreeNode FindElementBreadthFirst(BaseId id, TreeNodeCollection col)
         {
             Queue<UGTreeNode> queue = new Queue<UGTreeNode>();
             foreach (UGTreeNode elem in col)
